@@ -190,8 +190,8 @@ public static class GameUtils{
             if (pFilterMode == ImageFilterMode.Nearest)
             {
                 //*** Nearest
-                vCalc.x = Mathf.Round(vCalc.x);
-                vCalc.y = Mathf.Round(vCalc.y);
+                vCalc.x = Mathf.Min(Mathf.Round(vCalc.x), vSourceSize.x - 1);
+                vCalc.y = Mathf.Min(Mathf.Round(vCalc.y), vSourceSize.y - 1);
                 int xPixel = (int)((vCalc.y * vSourceSize.x) + vCalc.x);
                 rColors[i] = aSourceColor[xPixel];
  
@@ -199,6 +199,8 @@ public static class GameUtils{
             else if (pFilterMode == ImageFilterMode.Biliner)
             {
                 //*** Biliner
+                vCalc.x = Mathf.Min(vCalc.x, vSourceSize.x - 1);
+                vCalc.y = Mathf.Min(vCalc.y, vSourceSize.y - 1);
                 float fraction_x = vCalc.x - Mathf.Floor(vCalc.x);
                 float fraction_y = vCalc.y - Mathf.Floor(vCalc.y);
                 int pX = (int)((Mathf.Floor(vCalc.y) * vSourceSize.x) + Mathf.Floor(vCalc.x));

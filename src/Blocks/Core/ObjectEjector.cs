@@ -479,8 +479,8 @@ namespace Blocks.Core
             {
                 activeAmount += objActives[i].Count;
             }
-            // Floors the share. Because the check below is fact++ > expect, expect + 1 icons move:
-            // with percent 0.5 and 10 active, 6 move.
+            // Floors the share, and exactly that many icons move: with percent 0.5 and 10 active, 5
+            // move.
             int expect = Mathf.FloorToInt(percent * activeAmount);
             int fact = 0;
 
@@ -489,7 +489,7 @@ namespace Blocks.Core
             {
                 for (int i = objActives[j].Count - 1; i >= 0; i--)
                 {
-                    if (fact++ > expect)
+                    if (fact++ >= expect)
                     {
                         continue;
                     }
