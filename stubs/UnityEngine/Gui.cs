@@ -98,7 +98,7 @@ namespace UnityEngine.Profiling
     /// </summary>
     public static class Profiler
     {
-        public static long GetMonoHeapSizeLong() => GC.GetGCMemoryInfo().HeapSizeBytes;
+        public static long GetMonoHeapSizeLong() => Math.Max(GC.GetGCMemoryInfo().TotalCommittedBytes, GC.GetTotalMemory(false));
         public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
         public static uint GetTempAllocatorSize() => (uint)Math.Min(uint.MaxValue, GC.GetGCMemoryInfo().FragmentedBytes);
         public static long GetTotalReservedMemoryLong() => Process.GetCurrentProcess().VirtualMemorySize64;
