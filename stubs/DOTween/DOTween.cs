@@ -163,7 +163,7 @@ namespace DG.Tweening
             return DOTween.Play(new Tweener(duration, () => from = target.position.y, t =>
             {
                 Vector3 p = target.position;
-                target.position = new Vector3(p.x, from + (endValue - from) * t, p.z);
+                target.position = new Vector3(p.x, from * (1 - t) + endValue * t, p.z);
             }));
         }
     }
