@@ -29,6 +29,15 @@ public abstract class EngineTest
     }
 
     /// <summary>
+    /// xunit runs each test under a SynchronizationContext of its own; a first frame puts the main
+    /// thread's in its place, so that awaits and web requests finish in frames, as in Unity.
+    /// </summary>
+    protected static void OnMainThread()
+    {
+        Host.Frame();
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds, for at most ten seconds of real time.
     /// </summary>
     protected static void FramesUntil(Func<bool> condition)

@@ -32,13 +32,17 @@ public class SpriteTests : EngineTest
     [Fact]
     public void AnHttpUrlIsDownloadedDecodedAndShrunkToTheSizeLimit()
     {
-        using var server = new TestServer((request, body) => (200, Png));
+        using var server = new TestServer((request, body) => request.Url.AbsolutePath == "/gone.png" ? (404, new byte[0]) : (200, Png));
         var image = Make<Image>();
         var ugui = Make<USpriteUGUI>();
         Sprite got = null;
+        int failed = 0;
+        OnMainThread();
         image.SetSprite(server.url + "a.png", sp => got = sp);
         ugui.SetSprite(server.url + "b.png", 4);
-        FramesUntil(() => got != null && ugui.sprite != null);
+        Make<Image>().SetSprite(server.url + "gone.png", sp => failed += sp == null ? 1 : 10);
+        FramesUntil(() => got != null && ugui.sprite != null && failed > 0);
+        Assert.Equal(1, failed);
 
         Assert.Same(got, image.sprite);
         Assert.Equal((8, 4), (got.texture.width, got.texture.height));
@@ -85,8 +89,11 @@ public class LuaHttpTests : EngineTest
     static object Call(Action<LuaFunction> send)
     {
         object result = null;
-        send(new LuaFunction(args => { result = args[0]; return null; }));
+        int thread = Environment.CurrentManagedThreadId, calledOn = 0;
+        OnMainThread();
+        send(new LuaFunction(args => { result = args[0]; calledOn = Environment.CurrentManagedThreadId; return null; }));
         FramesUntil(() => result != null);
+        Assert.Equal(thread, calledOn);
         return result;
     }
 
@@ -122,6 +129,17 @@ public class LuaHttpTests : EngineTest
         var error = Call(f => LuaHttp.Get(server.url, null, f));
         Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)Assert.IsType<WebException>(error).Response).StatusCode);
         Assert.IsType<WebException>(Call(f => LuaHttp.Post("http://127.0.0.1:" + TestServer.FreePort() + "/", null, "x", f)));
+    }
+
+    [Fact]
+    public void WhatTheCallbackThrowsIsLoggedAndNotHandedBackToIt()
+    {
+        using var server = new TestServer((request, body) => (200, Encoding.UTF8.GetBytes("ok")));
+        var seen = new System.Collections.Generic.List<object>();
+        OnMainThread();
+        LuaHttp.Get(server.url, null, new LuaFunction(args => { seen.Add(args[0]); throw new InvalidOperationException("bad script"); }));
+        FramesUntil(() => logs.Contains("Exception: InvalidOperationException: bad script"));
+        Assert.Equal(new object[] { "ok" }, seen);
     }
 
     [Fact]

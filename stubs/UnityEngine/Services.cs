@@ -19,16 +19,20 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Write(message, LogType.Log);
-        public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogError(object message) => Write(message, LogType.Error);
-        public static void LogException(Exception exception) => Write(exception, LogType.Exception);
+        public static void Log(object message) => Write(message, LogType.Log, "");
+        public static void LogWarning(object message) => Write(message, LogType.Warning, "");
+        public static void LogError(object message) => Write(message, LogType.Error, "");
 
-        static void Write(object message, LogType type)
+        public static void LogException(Exception exception)
+        {
+            Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace);
+        }
+
+        static void Write(object message, LogType type, string stackTrace)
         {
             string text = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
-            Application.RaiseLog(text, type);
+            Application.RaiseLog(text, stackTrace, type);
         }
     }
 
@@ -48,9 +52,9 @@ namespace UnityEngine
         /// </summary>
         public static string streamingAssetsPath { get; set; }
 
-        internal static void RaiseLog(string text, LogType type)
+        internal static void RaiseLog(string text, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(text, "", type);
+            logMessageReceived?.Invoke(text, stackTrace, type);
         }
 
         internal static void Reset()
