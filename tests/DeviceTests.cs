@@ -48,6 +48,23 @@ public class DeviceTests : EngineTest
     }
 
     [Fact]
+    public void FromAUrlTheFilePairsArriveInALaterFrameAndAFailureIsLogged()
+    {
+        using var server = new TestServer((request, body) =>
+            request.Url.AbsolutePath == "/apk/data.txt" ? (200, System.Text.Encoding.UTF8.GetBytes("channel:store;")) : (404, new byte[0]));
+        OnMainThread();
+        Application.streamingAssetsPath = server.url + "apk";
+        var info = Referrer();
+        Assert.Empty(info);
+        FramesUntil(() => info.Count == 1);
+        Assert.Equal("store", info["channel"]);
+
+        Application.streamingAssetsPath = server.url + "gone";
+        Referrer();
+        FramesUntil(() => logs.Any(l => l.StartsWith("Error: Load Install Referrer Failed :HTTP/1.1 404")));
+    }
+
+    [Fact]
     public void EachNativeValueIsWhatTheLibraryGivesForItsImport()
     {
         var wrappers = typeof(TelromexPlugin).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.ReturnType == typeof(string)).ToArray();
