@@ -103,11 +103,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
 
-        public float progress
-        {
-            get { return isDone ? 1 : 0; }
-        }
-
         public event Action<AsyncOperation> completed
         {
             add
@@ -146,7 +141,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -167,7 +161,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            var operation = new UnityWebRequestAsyncOperation();
             var mainThread = SynchronizationContext.Current;
             Fetch().ContinueWith(_ =>
             {

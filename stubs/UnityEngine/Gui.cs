@@ -8,14 +8,14 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal readonly string kind;
-        internal readonly float value;
-
         internal GUILayoutOption(string kind, float value)
         {
             this.kind = kind;
             this.value = value;
         }
+
+        public string kind { get; }
+        public float value { get; }
     }
 
     public class GUIStyleState

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public int samples { get; private set; }
         public int frequency { get; private set; }
-        public int channels { get; private set; }
 
         public float length
         {
@@ -20,7 +19,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -81,15 +80,6 @@ namespace UnityEngine
             {
                 system.Emit();
                 system.playing = true;
-            }
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            foreach (var system in Systems(withChildren))
-            {
-                system.Emit();
-                system.playing = false;
             }
         }
 
