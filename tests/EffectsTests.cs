@@ -77,7 +77,7 @@ public class EjectorTests : EngineTest
     }
 
     [Fact]
-    public void CollectFliesItsShareOfTheActiveIconsAndDisablesThem()
+    public void CollectAndCollectFixationFlyTheirShareOfTheActiveIconsAndDisableThem()
     {
         ejector.Eject(start, pileA, 0f, 10, 0);
         var icons = Icons;
@@ -85,6 +85,10 @@ public class EjectorTests : EngineTest
         Frames(5, 0.25f);
         Assert.Equal(5, icons.Count(icon => !icon.activeSelf));
         Assert.All(icons.Where(icon => !icon.activeSelf), icon => Assert.True(new Vector3(-100, 0) == icon.transform.localPosition));
+
+        ejector.CollectFixation(start, 0.2f, pileA);
+        Frames(5, 0.25f);
+        Assert.All(icons, icon => Assert.False(icon.activeSelf));
     }
 
     [Fact]
