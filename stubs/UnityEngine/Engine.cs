@@ -89,8 +89,8 @@ namespace UnityEngine
                 foreach (var part in go.GetComponentsInChildren<Transform>(true))
                 {
                     part.gameObject.isAsset = true;
-                    Refresh(part.gameObject);
                 }
+                Refresh(go);
             }
         }
 
@@ -126,7 +126,7 @@ namespace UnityEngine
             }
             if (!active)
             {
-                coroutines.RemoveAll(c => c.owner == (object)b && (c.finished = true));
+                StopCoroutines(b);
             }
             bool live = active && b.enabled && !b.destroyed;
             if (live != b.live)
@@ -159,6 +159,11 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+        }
+
+        static void StopCoroutines(MonoBehaviour owner)
+        {
+            coroutines.RemoveAll(c => ReferenceEquals(c.owner, owner) && (c.finished = true));
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -249,7 +254,7 @@ namespace UnityEngine
                 {
                     Send(b, "OnDestroy");
                 }
-                coroutines.RemoveAll(c => c.owner == (object)b && (c.finished = true));
+                StopCoroutines(b);
                 behaviours.Remove(b);
             }
             obj.destroyed = true;
@@ -274,16 +279,13 @@ namespace UnityEngine
             }
             foreach (var b in ordered.Where(b => b.live && b.started))
             {
-                if (b.live)
-                {
-                    Send(b, "Update");
-                }
+                Send(b, "Update");
             }
             foreach (var c in coroutines.ToArray())
             {
-                if (!c.finished && (c.ready == null || c.ready()) && !Step(c))
+                if (!c.finished && (c.ready == null || c.ready()))
                 {
-                    coroutines.Remove(c);
+                    Step(c);
                 }
             }
             coroutines.RemoveAll(c => c.finished);
@@ -304,9 +306,9 @@ namespace UnityEngine
         /// <summary>
         /// What SceneManager.LoadScene does: everything not kept by DontDestroyOnLoad goes.
         /// </summary>
-        internal static void UnloadScene(bool all)
+        internal static void UnloadScene()
         {
-            foreach (var go in SceneObjects().Where(go => go.transform.parent == null && (all || !go.keptOnLoad)))
+            foreach (var go in SceneObjects().Where(go => go.transform.parent == null && !go.keptOnLoad))
             {
                 DestroyNow(go);
             }
@@ -315,7 +317,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             SynchronizationContext.SetSynchronizationContext(context);
-            UnloadScene(true);
             foreach (var go in objects.ToArray())
             {
                 DestroyNow(go);

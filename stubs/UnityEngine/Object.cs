@@ -371,7 +371,6 @@ namespace UnityEngine
                 root.transform.SetWorld(source.transform.position, source.transform.rotation, source.transform.lossyScale);
             }
             root.transform.SetParent(parent, worldStays);
-            Engine.Refresh(root);
             return map[original];
         }
 

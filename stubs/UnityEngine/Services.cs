@@ -215,7 +215,7 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static void LoadScene(string sceneName)
         {
-            Engine.UnloadScene(false);
+            Engine.UnloadScene();
             RaiseUnloaded();
             current = sceneName;
         }
