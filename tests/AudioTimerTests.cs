@@ -49,16 +49,19 @@ public class AudioTests : EngineTest
     [Fact]
     public void FadeSwitchesTheClipHalfwayAndReturnsToTheSavedVolume()
     {
-        AudioManager.I.GlobalMusicVolume = 0.8f;
+        AudioManager.I.GlobalMusicVolume = 0.6f;
         AudioManager.I.PlayMusic("theme");
         AudioManager.I.PlayMusic("battle", true, true);
-        Frames(14);
-        Assert.Same(clips["theme"], Music.clip);
-        Assert.True(Music.volume < 0.01f);
-        Frames(1);
-        Assert.Same(clips["battle"], Music.clip);
-        Frames(15);
-        Assert.Equal(0.8f, Music.volume);
+        var volumes = new List<float>();
+        for (int frame = 1; frame < 30; frame++)
+        {
+            Frames(1);
+            volumes.Add(Music.volume);
+            Assert.Same(frame < 15 ? clips["theme"] : clips["battle"], Music.clip);
+        }
+        Assert.All(volumes, volume => Assert.InRange(volume, 0, 1));
+        Assert.Equal(0, volumes[13]);
+        Assert.Equal(0.6f, volumes.Last());
     }
 
     [Fact]
@@ -174,6 +177,30 @@ public class TimerTests : EngineTest
         Timer.AfterFunc(0.5f, n => probe.fired = true);
         Frames(1, 0.5f);
         Assert.True(probe.seenInSameFrame);
+    }
+
+    public class Starter : MonoBehaviour
+    {
+        public readonly List<float> ticks = new List<float>();
+
+        void Start() => CoroutineManager.I.StartCoroutine(Tick());
+
+        IEnumerator Tick()
+        {
+            while (true)
+            {
+                ticks.Add(Time.time);
+                yield return null;
+            }
+        }
+    }
+
+    [Fact]
+    public void ACoroutineStartedInAFrameGoesOnInTheNextOne()
+    {
+        var starter = new GameObject("Starter").AddComponent<Starter>();
+        Frames(4, 0.125f);
+        Assert.Equal(new[] { 0.125f, 0.25f, 0.375f, 0.5f }, starter.ticks);
     }
 
     [Fact]

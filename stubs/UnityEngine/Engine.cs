@@ -270,6 +270,8 @@ namespace UnityEngine
             clock += deltaTime;
             Time.time = (float)clock;
             Time.deltaTime = deltaTime;
+            // A coroutine started during this frame has run to its first yield; it goes on next frame.
+            var waiting = coroutines.ToArray();
 
             var ordered = behaviours.OrderBy(b => b.order).ToArray();
             foreach (var b in ordered.Where(b => b.live && !b.started))
@@ -281,7 +283,7 @@ namespace UnityEngine
             {
                 Send(b, "Update");
             }
-            foreach (var c in coroutines.ToArray())
+            foreach (var c in waiting)
             {
                 if (!c.finished && (c.ready == null || c.ready()))
                 {

@@ -30,9 +30,18 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1;
+        float level = 1;
         bool playing;
         float startedAt;
+
+        /// <summary>
+        /// Kept within 0..1, as the engine does.
+        /// </summary>
+        public float volume
+        {
+            get { return level; }
+            set { level = Mathf.Clamp01(value); }
+        }
 
         public bool isPlaying
         {
