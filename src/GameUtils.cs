@@ -144,9 +144,9 @@ public static class GameUtils{
         for (int i = fromIndex; i <toIndex- 1; i++)
         {
             temp = newList[i];
-            // Each slot swaps only with a later index in i+1..toIndex-1, never with itself. The
+            // Each slot swaps with an index in i..toIndex-1, itself included. The
             // list passed in is changed in place and also returned.
-            temp_index = rand.Next(i + 1, toIndex);
+            temp_index = rand.Next(i, toIndex);
             newList[i] = newList[temp_index];
             newList[temp_index] = temp;
         }
@@ -254,9 +254,8 @@ public static class GameUtils{
     /// </summary>
     public static long GetTimeStamp()
     {
-        // The 1970 origin is converted to local time, so the difference from the local current
-        // time gives milliseconds since the epoch.
-        TimeSpan ts = DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+        // Both times are in UTC, so the difference gives milliseconds since the epoch.
+        TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         return (long)ts.TotalMilliseconds;
     }
 }

@@ -58,7 +58,7 @@ public class InstallReferrer
             {
                 var key = info.Key.Trim();
                 var value = info.Value.Trim();
-                if (referrerInfo.TryGetValue(info.Key, out var oldValue))
+                if (referrerInfo.TryGetValue(key, out var oldValue))
                 {
                     if (oldValue.Trim() == "0")
                     {

@@ -27,7 +27,7 @@ public class DeviceTests : EngineTest
     {
         Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
         File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "data.txt"), "channel:store;campaign:0;");
-        PlayerPrefs.SetString("INSTALL_REFERRER", "campaign:spring;user:7;channel:other;");
+        PlayerPrefs.SetString("INSTALL_REFERRER", "campaign:spring;user:7;channel :other;");
         UniClipboard.SetText(Application.identifier + "?campaign=summer&ref=friend&bad");
 
         var info = Referrer();

@@ -124,6 +124,11 @@ public class EjectorTests : EngineTest
         Assert.Empty(Icons);
         Assert.Equal(new[] { 2, 2 }, ejector.objPools.Select(pool => pool.Count));
         Assert.All(ejector.objPools.SelectMany(pool => pool), icon => Assert.False(icon.activeSelf));
+
+        ejector.Eject(start, pileB, 0f, 2, 0);
+        ejector.CollectArea(start, 0.2f, pileA);
+        Frames(5, 0.25f);
+        Assert.Equal(2, Icons.Count(icon => icon.activeSelf && Inside(icon, pileB)));
     }
 }
 

@@ -60,18 +60,17 @@ public class GameUtilsTests : EngineTest
     }
 
     [Fact]
-    public void QuickRandomMovesEveryItemInPlaceOrOnlyThePortion()
+    public void QuickRandomShufflesInPlaceOrOnlyThePortion()
     {
         var list = Enumerable.Range(0, 8).ToList();
         Assert.Same(list, GameUtils.QuickRandom(list));
         Assert.Equal(Enumerable.Range(0, 8), list.OrderBy(v => v));
-        Assert.All(Enumerable.Range(0, 8), i => Assert.NotEqual(i, list[i]));
+        Assert.Contains(Enumerable.Range(0, 100), n => GameUtils.QuickRandom(new List<int> { 0, 1 })[0] == 0);
 
         var part = Enumerable.Range(0, 8).ToList();
         GameUtils.QuickRandom(part, true, 2, 5);
         Assert.Equal(new[] { 0, 1, 5, 6, 7 }, part.Take(2).Concat(part.Skip(5)));
         Assert.Equal(new[] { 2, 3, 4 }, part.Skip(2).Take(3).OrderBy(v => v));
-        Assert.All(Enumerable.Range(2, 3), i => Assert.NotEqual(i, part[i]));
     }
 
     static Texture2D Filled(int width, int height, Func<int, int, Color> color)
@@ -111,8 +110,21 @@ public class GameUtilsTests : EngineTest
     }
 
     [Fact]
-    public void TimeStampIsMillisecondsSinceTheEpoch()
+    public void TimeStampIsMillisecondsSinceTheEpochInAZoneOnSummerTime()
     {
-        Assert.InRange(GameUtils.GetTimeStamp() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -1000, 1000);
+        string saved = Environment.GetEnvironmentVariable("TZ");
+        bool sydneySummer = TimeZoneInfo.FindSystemTimeZoneById("Australia/Sydney").IsDaylightSavingTime(DateTime.UtcNow);
+        Environment.SetEnvironmentVariable("TZ", sydneySummer ? "Australia/Sydney" : "Europe/Berlin");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.True(TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now));
+            Assert.InRange(GameUtils.GetTimeStamp() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -1000, 1000);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", saved);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 }

@@ -168,6 +168,15 @@ public class UITests : EngineTest
         Assert.True(reused == a || reused == b);
         Assert.True(reused.gameObject.activeSelf);
 
+        Object.Destroy(made.gameObject);
+        Object.Destroy(template);
+        Frames(1);
+        var remade = ui.FindOrCreate<Image>("Panel", out found);
+        Assert.False(found);
+        Assert.Same(remade, ui.Find<Image>("Panel"));
+        ui.Cache<Image>("Panel", out GameObject newTemplate);
+        Assert.True(newTemplate != null && newTemplate != template);
+
         Assert.Null(ui.Cache<Image>("Nothing", out _));
         Assert.Contains("Warning: Not find cacheable object named:Nothing", logs);
     }

@@ -602,12 +602,13 @@ namespace Blocks.Core
             }
 
 
-            // Puts every instance back in the pool; objHeaps keeps its entries.
+            // Puts every instance back in the pool and forgets the piles.
             for (int i = 0; i < objActives.Length; i++)
             {
                 objPools[i].AddRange(objActives[i]);
                 objActives[i].Clear();
             }
+            objHeaps.Clear();
         }
 
     }

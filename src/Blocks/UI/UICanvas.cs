@@ -77,9 +77,8 @@ namespace Blocks.UI
             
             obj.gameObject.SetActive(false);
 
-            // Add throws on a duplicate key, so a destroyed object still stored under this name
-            // makes creation fail.
-            pool.Add(name, obj);
+            // A destroyed object still stored under this name is replaced.
+            pool[name] = obj;
 
             return obj.GetComponent<T>();
         }
@@ -114,7 +113,7 @@ namespace Blocks.UI
                 
                 obj.gameObject.SetActive(false);
 
-                cacheablePool.Add(name, obj);
+                cacheablePool[name] = obj;
             }
 
             return Blocks.Core.Caching.Get(obj).GetComponent<T>();
