@@ -81,6 +81,8 @@ public class AudioTests : EngineTest
         AudioManager.I.PlaySound("battle", 1, true);
         Assert.Same(clips["battle"], layer.clip);
         Assert.Equal(4, Sources.Length);
+        AudioManager.I.GlobalSoundVolume = 0.2f;
+        Assert.Equal(0.2f, layer.volume);
     }
 
     [Fact]
@@ -101,6 +103,19 @@ public class AudioTests : EngineTest
         Assert.Equal(0.3f, AudioManager.I.GlobalMusicVolume);
         Assert.Equal(0.3f, Music.volume);
         Assert.Equal(0.6f, AudioManager.I.GlobalSoundVolume);
+    }
+
+    [Fact]
+    public void AManagerInAReloadedSceneLeavesTheKeptOneInCharge()
+    {
+        var kept = new GameObject("Audio").AddComponent<AudioManager>();
+        kept.PlayMusic("theme");
+        SceneManager.LoadScene("Main");
+        Frames(1);
+        var again = new GameObject("Audio").AddComponent<AudioManager>();
+        Frames(1);
+        Assert.Same(kept, AudioManager.I);
+        Assert.True(again == null && Music.isPlaying);
     }
 
     [Fact]
@@ -161,6 +176,24 @@ public class TimerTests : EngineTest
         Frames(20, 0.25f);
         Assert.Equal(11, calls);
         Assert.Equal(0, never);
+    }
+
+    [Fact]
+    public void ARepeatOutlivesAStallAndMayStopItselfInItsCallback()
+    {
+        var calls = new List<(float, int)>();
+        Timer self = null;
+        self = Timer.RepeatFunc(0, 1, -1, n =>
+        {
+            calls.Add((Time.time, n));
+            if (n == 3) self.Stop();
+        });
+        Frames(1, 0.25f);
+        Frames(1, 3f);
+        Frames(12, 0.25f);
+        Assert.Equal(new[] { (0.25f, 0), (3.25f, 1), (3.5f, 2), (4.25f, 3) }, calls);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+        Assert.Empty((IEnumerable)typeof(TimerCenter).GetField("timers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(TimerCenter.I));
     }
 
     public class Probe : MonoBehaviour

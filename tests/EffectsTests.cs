@@ -85,10 +85,14 @@ public class EjectorTests : EngineTest
         Frames(5, 0.25f);
         Assert.Equal(5, icons.Count(icon => !icon.activeSelf));
         Assert.All(icons.Where(icon => !icon.activeSelf), icon => Assert.True(new Vector3(-100, 0) == icon.transform.localPosition));
+        int made = ejector.transform.childCount;
+        ejector.Eject(start, pileB, 0f, 5, 0);
+        Assert.Equal(made, ejector.transform.childCount);
 
+        var onB = ejector.objHeaps[pileB].ToArray();
         ejector.CollectFixation(start, 0.2f, pileA);
         Frames(5, 0.25f);
-        Assert.All(icons, icon => Assert.False(icon.activeSelf));
+        Assert.All(icons, icon => Assert.Equal(onB.Contains(icon), icon.activeSelf));
     }
 
     [Fact]

@@ -129,6 +129,7 @@ public class LuaHttpTests : EngineTest
         var error = Call(f => LuaHttp.Get(server.url, null, f));
         Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)Assert.IsType<WebException>(error).Response).StatusCode);
         Assert.IsType<WebException>(Call(f => LuaHttp.Post("http://127.0.0.1:" + TestServer.FreePort() + "/", null, "x", f)));
+        Assert.IsType<UriFormatException>(Call(f => LuaHttp.Get("no url", null, f)));
     }
 
     [Fact]

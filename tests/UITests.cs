@@ -114,6 +114,7 @@ public class UITests : EngineTest
         other.AddComponent<ShopView>().pushStack = true;
         Resources.Add("BagView", other);
         var second = UIManager.OpenView("BagView");
+        UIManager.OpenView("BagView");
         UIManager.CloseView(first);
         UIManager.UpdateView("ShopView");
         Assert.Equal(1, first.updates);
@@ -171,6 +172,7 @@ public class UITests : EngineTest
         Object.Destroy(made.gameObject);
         Object.Destroy(template);
         Frames(1);
+        Assert.Empty(ui.FindAll());
         var remade = ui.FindOrCreate<Image>("Panel", out found);
         Assert.False(found);
         Assert.Same(remade, ui.Find<Image>("Panel"));

@@ -41,8 +41,13 @@ namespace Blocks.Audio
 
         void Awake()
         {
-            // Overwrites the instance, so the newest one to wake becomes I; a manager already in
-            // the scene wins over lazy creation.
+            // A manager already kept from an earlier scene stays I, and a newer one goes; otherwise
+            // a manager in the scene wins over lazy creation.
+            if (m_Instance != null && m_Instance != this)
+            {
+                Destroy(this);
+                return;
+            }
             m_Instance = this;
             loader = new AudioLoader();
 
@@ -82,11 +87,13 @@ namespace Blocks.Audio
             set
             {
                 m_GlobalSoundVolume = value;
-                // Only layer 0 sources are updated; layer sources keep the volume they had when
-                // created.
                 for (int i = 0; i < soundSources.Count; i++)
                 {
                     soundSources[i].volume = value;
+                }
+                foreach (var layerSound in layerSources.Values)
+                {
+                    layerSound.volume = value;
                 }
                 PlayerPrefs.SetFloat(AudioSoundVolumeKey, m_GlobalSoundVolume);
             }
@@ -160,14 +167,15 @@ namespace Blocks.Audio
         public void PlaySound(string clipName, int layer = 0, bool useLast = false)
         {
             if (string.IsNullOrEmpty(clipName)) { return; }
-            AudioSource source = GetIdelSource(layer, useLast);
-            if (source == null) { return; }
 
 
             var wrapper = loader.LoadWrapper(clipName);
             if (wrapper == null) { return; }
             var clip = wrapper.GetClip();
             if (clip == null) { return; }
+            // Taken once the clip is known, so useLast cuts nothing off for a name that fails.
+            AudioSource source = GetIdelSource(layer, useLast);
+            if (source == null) { return; }
 
             source.clip = clip;
             source.Play();
@@ -184,6 +192,10 @@ namespace Blocks.Audio
                     continue;
                 }
                 sound.Stop();
+            }
+            foreach (var layerSound in layerSources.Values)
+            {
+                layerSound.Stop();
             }
         }
 

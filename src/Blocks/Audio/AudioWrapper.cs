@@ -13,7 +13,7 @@ namespace Blocks.Audio
 
         public AudioClip GetClip()
         {
-            if (clips == null)
+            if (clips == null || clips.Count == 0)
             {
                 return null;
             }
@@ -21,8 +21,7 @@ namespace Blocks.Audio
             {
                 return clips[0];
             }
-            // Picks a random clip when there are several; an empty list gives an out-of-range
-            // error, and null entries can be returned.
+            // Picks a random clip when there are several; null entries can be returned.
             return clips[UnityEngine.Random.Range(0, clips.Count)];
         }
 

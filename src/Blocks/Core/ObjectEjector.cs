@@ -277,14 +277,6 @@ namespace Blocks.Core
                     }
                     float mid = 0.5f * (weights[i] + weights[i + 1]);
                     index = sum >= mid ? i + 1 : i;
-                    if (index >= weights.Length - 1)
-                    {
-                        break;
-                    }
-                    else
-                    {
-                        index++;
-                    }
                     break;
                 }
             }
@@ -404,8 +396,8 @@ namespace Blocks.Core
         }
 
         /// <summary>
-        /// Flies the given share of all active icons to target, disables them on arrival and
-        /// returns them to the pool after ejectDuration.
+        /// Flies the given share of all active icons to target, then disables them and returns
+        /// them to the pool on arrival.
         /// </summary>
         public void Collect(GameObject target, float duration, float percent = 1f)
         {
@@ -417,8 +409,7 @@ namespace Blocks.Core
 
         public void CollectFixation(GameObject target, float duration, GameObject fixation, float percent = 1f)
         {
-            // Builds collectIgnore but never passes it on, so this collects from every target just
-            // like Collect.
+            // Collects only the icons that were ejected onto fixation.
             List<GameObject> collectIgnore = new List<GameObject>();
             foreach (var cache in objHeaps)
             {
@@ -430,7 +421,7 @@ namespace Blocks.Core
             Vector3 targetPos = Vector3.zero;
             Vector2 range = Vector2.zero;
             CalculLocalPosition(target, out targetPos, out range);
-            Collect(targetPos, duration, percent);
+            Collect(targetPos, duration, percent, collectIgnore.ToArray());
         }
 
         /// <summary>
@@ -494,12 +485,19 @@ namespace Blocks.Core
                         continue;
                     }
                     GameObject obj = objActives[j][i];
+                    List<GameObject> pool = objPools[j];
 
                     Tweener tween = obj.transform.DOLocalMove(pos, duration);
                     tween.SetDelay(Random.Range(0, delay));
+                    // On arrival the icon goes back to its pool and leaves the pile it landed on.
                     tween.OnComplete(() =>
                     {
                         obj.SetActive(false);
+                        pool.Add(obj);
+                        foreach (var heap in objHeaps.Values)
+                        {
+                            heap.Remove(obj);
+                        }
                     });
                     // Removal while iterating backwards keeps the remaining indices valid. Icons
                     // that were skipped stay active.

@@ -81,6 +81,7 @@ namespace Blocks.Core
     {
         //Timer容器
         SortedList<float, List<Timer>> timers = new SortedList<float, List<Timer>>();
+        List<Timer> repeats = new List<Timer>();
 
         static TimerCenter m_Instance;
         internal static TimerCenter I
@@ -118,19 +119,35 @@ namespace Blocks.Core
                     var t = array[j];
                     t.action(t.count);
                     t.count++;
+                    // Stop in its own callback has already taken it out of the list.
+                    if (!t.starting) continue;
                     t.starting = false;
                     array.RemoveAt(j);
                     // A repeat is rescheduled from the planned time rather than now, which avoids
-                    // drift. AddTimer drops it when that time is already past, such as a period of
-                    // 0 or a long stall.
+                    // drift, but never before now, so a period of 0 or a long stall fires it in the
+                    // next frame. It is added after this pass, which must not fire it again.
                     if (t.times - t.count > 0 || t.times == -1)
                     {
-                        t.when = t.when + t.period;
+                        t.when = Mathf.Max(t.when + t.period, currentTime);
                         t.starting = true;
-                        AddTimer(t);
+                        repeats.Add(t);
                     }
                 }
+                // An emptied list leaves; Stop in a callback may have removed it already.
+                if (array.Count == 0)
+                {
+                    timers.Remove(when);
+                    i--;
+                }
             }
+            foreach (var t in repeats)
+            {
+                if (t.starting)
+                {
+                    AddTimer(t);
+                }
+            }
+            repeats.Clear();
         }
 
         /// <summary>

@@ -23,17 +23,17 @@ namespace Blocks.Net
         /// </summary>
         public static async void Get(string url, LuaTable headers, LuaFunction callback)
         {
-            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
-            request.ProtocolVersion = HttpVersion.Version11;
-            request.KeepAlive = true;
-            // Timeout applies to synchronous calls only, so these async requests are not bounded
-            // by this 3000 ms value.
-            request.Timeout = REQUEST_TIME_OUT;
-            request.Method = REQUEST_METHOD_GET;
-            addHeaders(request, headers);
             string resText = null;
             try
             {
+                HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+                request.ProtocolVersion = HttpVersion.Version11;
+                request.KeepAlive = true;
+                // Timeout applies to synchronous calls only, so these async requests are not
+                // bounded by this 3000 ms value.
+                request.Timeout = REQUEST_TIME_OUT;
+                request.Method = REQUEST_METHOD_GET;
+                addHeaders(request, headers);
                 using(var response = await request.GetResponseAsync())
                 using(var resStream = response.GetResponseStream())
                 using(var reader = new System.IO.StreamReader(resStream, System.Text.Encoding.UTF8))
@@ -53,16 +53,15 @@ namespace Blocks.Net
 
         public static async void Post(string url, LuaTable headers, string body, LuaFunction callback)
         {
-            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
-            request.ProtocolVersion = HttpVersion.Version11;
-            request.KeepAlive = true;
-            request.Timeout = REQUEST_TIME_OUT;
-            request.Method = REQUEST_METHOD_POST;
-            addHeaders(request, headers);
-
             string resText = null;
             try
             {
+                HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+                request.ProtocolVersion = HttpVersion.Version11;
+                request.KeepAlive = true;
+                request.Timeout = REQUEST_TIME_OUT;
+                request.Method = REQUEST_METHOD_POST;
+                addHeaders(request, headers);
                 using(var reqStream = await request.GetRequestStreamAsync())
                 {
                     var btyes = System.Text.Encoding.UTF8.GetBytes(body);
@@ -88,16 +87,15 @@ namespace Blocks.Net
 
         public static async void CryptGet(string url, string key, string iv ,LuaTable headers, LuaFunction callback)
         {
-            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
-            request.ProtocolVersion = HttpVersion.Version11;
-            request.KeepAlive = true;
-            request.Timeout = REQUEST_TIME_OUT;
-            request.Method = REQUEST_METHOD_GET;
-            addHeaders(request, headers);
-
             string resText = null;
             try
             {
+                HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+                request.ProtocolVersion = HttpVersion.Version11;
+                request.KeepAlive = true;
+                request.Timeout = REQUEST_TIME_OUT;
+                request.Method = REQUEST_METHOD_GET;
+                addHeaders(request, headers);
                 using(var response = await request.GetResponseAsync())
                 using(var resStream = response.GetResponseStream())
                 using(var resMemory = new System.IO.MemoryStream())
@@ -118,16 +116,15 @@ namespace Blocks.Net
 
         public static async void CryptPost(string url, string key, string iv, LuaTable headers, string body, LuaFunction callback)
         {
-            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
-            request.ProtocolVersion = HttpVersion.Version11;
-            request.KeepAlive = true;
-            request.Timeout = REQUEST_TIME_OUT;
-            request.Method = REQUEST_METHOD_POST;
-            addHeaders(request, headers);
-
             string resText = null;
             try
             {
+                HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+                request.ProtocolVersion = HttpVersion.Version11;
+                request.KeepAlive = true;
+                request.Timeout = REQUEST_TIME_OUT;
+                request.Method = REQUEST_METHOD_POST;
+                addHeaders(request, headers);
                 using(var reqStream = await request.GetRequestStreamAsync())
                 {
                     // The body is UTF-8 encoded before encrypting; the response is decrypted with
@@ -180,8 +177,7 @@ namespace Blocks.Net
                     }
                     else if (name == "Content-Length")
                     {
-                        // A non-numeric value throws here, before the try, so the exception
-                        // escapes the async method instead of reaching the callback.
+                        // A non-numeric value throws here and reaches the callback.
                         request.ContentLength = long.Parse(valueStr);
                     }
                     else if (name == "User-Agent")

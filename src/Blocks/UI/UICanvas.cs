@@ -143,7 +143,11 @@ namespace Blocks.UI
             List<GameObject> objs = new List<GameObject>();
             foreach(KeyValuePair<string, GameObject> keyValue in pool)
             {
-                objs.Add(keyValue.Value);
+                // Entries whose object was destroyed are skipped.
+                if(keyValue.Value != null)
+                {
+                    objs.Add(keyValue.Value);
+                }
             }
             return objs.ToArray();
         }
@@ -156,7 +160,7 @@ namespace Blocks.UI
             List<T> objs = new List<T>();
             foreach(KeyValuePair<string, GameObject> keyValue in pool)
             {
-                T obj = keyValue.Value.GetComponent<T>();
+                T obj = keyValue.Value != null ? keyValue.Value.GetComponent<T>() : null;
                 if(obj != null)
                 {
                     objs.Add(obj);

@@ -82,9 +82,9 @@ namespace Blocks.UI
             {
                 return null;
             }
-            // Only views flagged pushStack take part in Back; the same view can be pushed again on
-            // every open.
-            if(view.pushStack)
+            // Only views flagged pushStack take part in Back; a view already on top is not pushed
+            // again.
+            if(view.pushStack && (viewStack.Count == 0 || viewStack.Peek() != view))
             {
                 viewStack.Push(view);
             }
@@ -115,7 +115,7 @@ namespace Blocks.UI
                 return default(T);
             }
 
-            if(view.pushStack)
+            if(view.pushStack && (viewStack.Count == 0 || viewStack.Peek() != view))
             {
                 viewStack.Push(view);
             }
