@@ -92,7 +92,7 @@ public class InstallReferrer
         {
             return;
         }
-        content = content.Replace(Application.identifier, "").Substring(1);
+        content = content.Substring(Application.identifier.Length + 1);
 
         var properties = content.Split('&');
 
@@ -128,7 +128,7 @@ public class InstallReferrer
         // and need a web request.
         if (filePath.Contains("://") || filePath.Contains(":///"))
         {
-            var request = UnityWebRequest.Get(filePath);
+            using var request = UnityWebRequest.Get(filePath);
             await request.SendWebRequest();
             if (request.isHttpError || request.isNetworkError)
             {
@@ -148,8 +148,9 @@ public class InstallReferrer
             return;
         }
 
-        // Entries are key:value separated by ';'. Only the first two ':' parts are used, and a
-        // repeated key makes Add throw.
+        // Entries are key:value separated by ';'. Only the first two ':' parts are used. A file
+        // from a URL arrives after the merge, so its values replace the merged ones, except a
+        // "0", and the result is saved again.
         foreach (var dataStr in text.Split(';'))
         {
             var data = dataStr.Split(':');
@@ -159,7 +160,14 @@ public class InstallReferrer
             }
             var key = data[0].Trim();
             var value = data[1].Trim();
-            referrerInfo.Add(key, value);
+            if (value != "0" || !referrerInfo.ContainsKey(key))
+            {
+                referrerInfo[key] = value;
+            }
+        }
+        if (filePath.Contains("://"))
+        {
+            PlayerPrefs.SetString(ReferrerPrefKey, DictToString(referrerInfo));
         }
     }
 

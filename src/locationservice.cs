@@ -61,7 +61,8 @@ public class LocationService : MonoBehaviour
         {
             double theta = lon1 - lon2;
             double dist = System.Math.Sin(deg2rad(lat1)) * System.Math.Sin(deg2rad(lat2)) + System.Math.Cos(deg2rad(lat1)) * System.Math.Cos(deg2rad(lat2)) * System.Math.Cos(deg2rad(theta));
-            dist = System.Math.Acos(dist);
+            // Rounding can push the cosine of two equal points just above 1.
+            dist = System.Math.Acos(System.Math.Min(dist, 1));
             dist = rad2deg(dist);
             // One degree of arc is 60 nautical miles, times 1.1515 gives statute miles, and 'K'
             // then converts to kilometres, so 1 degree ≈ 60 × 1.1515 × 1.609344 ≈ 111.19 km.
@@ -101,8 +102,9 @@ public class LocationService : MonoBehaviour
         {
             return "0,0";
         }
-        // Produces the same "lat,lng" form that GetDistanceString splits on the comma.
-        return string.Format("{0},{1}", I.location.latitude, I.location.longitude);
+        // Produces the same "lat,lng" form that GetDistanceString splits on the comma, with a
+        // decimal point whatever the device's language.
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", I.location.latitude, I.location.longitude);
     }
 
     void Awake()
@@ -143,8 +145,8 @@ public class LocationService : MonoBehaviour
 
         float lat = 0;
         float lng = 0;
-        float.TryParse(str[0], out lat);
-        float.TryParse(str[1], out lng);
+        float.TryParse(str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat);
+        float.TryParse(str[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lng);
 
         // A point at exactly 0,0 counts as missing, and a part that fails to parse also leaves 0,
         // so an unparsable pair reports failure too.
@@ -195,9 +197,10 @@ public class LocationService : MonoBehaviour
         }
 
         // Tiempo agotado
-        if (maxWait < 1)
+        if (maxWait < 1 && Input.location.status == LocationServiceStatus.Initializing)
         {
             Debug.Log("Location: Timed out");
+            Input.location.Stop();
             yield break;
         }
 
@@ -205,6 +208,7 @@ public class LocationService : MonoBehaviour
         if (Input.location.status == LocationServiceStatus.Failed)
         {
             Debug.Log("Location: Unable to determine device location");
+            Input.location.Stop();
             yield break;
         }
         else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -51,13 +52,14 @@ public class DeviceTests : EngineTest
     public void FromAUrlTheFilePairsArriveInALaterFrameAndAFailureIsLogged()
     {
         using var server = new TestServer((request, body) =>
-            request.Url.AbsolutePath == "/apk/data.txt" ? (200, System.Text.Encoding.UTF8.GetBytes("channel:store;")) : (404, new byte[0]));
+            request.Url.AbsolutePath == "/apk/data.txt" ? (200, System.Text.Encoding.UTF8.GetBytes("channel:store;campaign:0;")) : (404, new byte[0]));
         OnMainThread();
         Application.streamingAssetsPath = server.url + "apk";
+        PlayerPrefs.SetString("INSTALL_REFERRER", "channel:other;campaign:spring;");
         var info = Referrer();
-        Assert.Empty(info);
-        FramesUntil(() => info.Count == 1);
-        Assert.Equal("store", info["channel"]);
+        Assert.Equal("other", info["channel"]);
+        FramesUntil(() => info["channel"] == "store");
+        Assert.Equal("channel:store;campaign:spring;", PlayerPrefs.GetString("INSTALL_REFERRER"));
 
         Application.streamingAssetsPath = server.url + "gone";
         Referrer();
@@ -129,7 +131,14 @@ public class DeviceTests : EngineTest
         Frames(3, 0.5f);
         Assert.Equal("0,0", LocationService.GetLocation());
         Frames(2, 0.5f);
+        var culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
         Assert.Equal("31.25,121.5", LocationService.GetLocation());
+        Assert.Matches("^距离27,\\d{4}千米$", LocationService.GetDistanceString("31.5,121.5"));
+        CultureInfo.CurrentCulture = culture;
 
         Assert.Matches("^距离27\\.\\d\\d\\d\\d千米$", LocationService.GetDistanceString("31.5,121.5"));
         Assert.Matches("^距离11\\d\\.\\d\\d米$", LocationService.GetDistanceString("31.251,121.5"));
