@@ -179,7 +179,7 @@ public class TimerTests : EngineTest
     }
 
     [Fact]
-    public void ARepeatOutlivesAStallAndMayStopItselfInItsCallback()
+    public void ARepeatOutlivesAStallAndACallbackMayStopItsOwnTimerOrAnother()
     {
         var calls = new List<(float, int)>();
         Timer self = null;
@@ -188,6 +188,8 @@ public class TimerTests : EngineTest
             calls.Add((Time.time, n));
             if (n == 3) self.Stop();
         });
+        var other = Timer.AfterFunc(2, n => calls.Add((-1, n)));
+        Timer.AfterFunc(2, n => other.Stop());
         Frames(1, 0.25f);
         Frames(1, 3f);
         Frames(12, 0.25f);

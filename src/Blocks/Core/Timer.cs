@@ -114,7 +114,8 @@ namespace Blocks.Core
                 // scan.
                 if ((currentTime - when) < 0) break;
 
-                for (int j = array.Count - 1; j >= 0; j--)
+                // A callback may stop timers of this list, so the next index is kept within it.
+                for (int j = array.Count - 1; j >= 0; j = Mathf.Min(j, array.Count) - 1)
                 {
                     var t = array[j];
                     t.action(t.count);
@@ -122,7 +123,7 @@ namespace Blocks.Core
                     // Stop in its own callback has already taken it out of the list.
                     if (!t.starting) continue;
                     t.starting = false;
-                    array.RemoveAt(j);
+                    array.Remove(t);
                     // A repeat is rescheduled from the planned time rather than now, which avoids
                     // drift, but never before now, so a period of 0 or a long stall fires it in the
                     // next frame. It is added after this pass, which must not fire it again.
