@@ -41,8 +41,7 @@ namespace Blocks.Audio
 
         void Awake()
         {
-            // A manager already kept from an earlier scene stays I, and a newer one goes; otherwise
-            // a manager in the scene wins over lazy creation.
+            // A manager kept from an earlier scene stays I, and a newer one removes itself.
             if (m_Instance != null && m_Instance != this)
             {
                 Destroy(this);
