@@ -61,7 +61,7 @@ namespace Blocks.UI
                 return default(T);
             }
 
-            GameObject obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
             obj.name = name;
 
@@ -101,7 +101,7 @@ namespace Blocks.UI
                     return default(T);
                 }
 
-                obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+                obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
                 obj.name = name;
 

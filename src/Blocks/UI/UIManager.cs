@@ -152,7 +152,7 @@ namespace Blocks.UI
                 return null;
             }
 
-            GameObject viewObj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject viewObj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
             viewObj.name = viewName;
             viewObj.transform.SetParent(canvas.transform);
             viewObj.transform.localScale = Vector3.one;
