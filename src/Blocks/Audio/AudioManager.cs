@@ -173,7 +173,7 @@ namespace Blocks.Audio
             var clip = wrapper.GetClip();
             if (clip == null) { return; }
             // Taken once the clip is known, so useLast cuts nothing off for a name that fails.
-            AudioSource source = GetIdelSource(layer, useLast);
+            AudioSource source = GetIdleSource(layer, useLast);
             if (source == null) { return; }
 
             source.clip = clip;
@@ -198,7 +198,7 @@ namespace Blocks.Audio
             }
         }
 
-        AudioSource GetIdelSource(int layer = 0, bool useLast = false)
+        AudioSource GetIdleSource(int layer = 0, bool useLast = false)
         {
             AudioSource result;
 

@@ -64,8 +64,8 @@ namespace Blocks.Net
                 addHeaders(request, headers);
                 using(var reqStream = await request.GetRequestStreamAsync())
                 {
-                    var btyes = System.Text.Encoding.UTF8.GetBytes(body);
-                    await reqStream.WriteAsync(btyes, 0, btyes.Length);
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                    await reqStream.WriteAsync(bytes, 0, bytes.Length);
                     // The stream is closed before reading the response so the request body is
                     // complete when it is sent.
                     reqStream.Close();
@@ -129,8 +129,8 @@ namespace Blocks.Net
                 {
                     // The body is UTF-8 encoded before encrypting; the response is decrypted with
                     // the same key and IV.
-                    var btyes = Encrypt(System.Text.Encoding.UTF8.GetBytes(body), key, iv);
-                    await reqStream.WriteAsync(btyes, 0, btyes.Length);
+                    var bytes = Encrypt(System.Text.Encoding.UTF8.GetBytes(body), key, iv);
+                    await reqStream.WriteAsync(bytes, 0, bytes.Length);
                     reqStream.Close();
                 }
                 using (var response = await request.GetResponseAsync())
