@@ -65,7 +65,7 @@ public static class GameUtils{
     /// <summary>
     /// BetterList -> Partition 方法
     /// </summary>
-    private static int PopSort(int[] arr, int low, int high)
+    private static int Partition(int[] arr, int low, int high)
     {
         if (arr.Length == 0 || low >= high) return 0;
         // A two-element range is ordered with one compare and swap, because the median-of-three
@@ -115,7 +115,7 @@ public static class GameUtils{
     {
         if (low < high)
         {
-            int pivot = GameUtils.PopSort(arr, low, high);
+            int pivot = GameUtils.Partition(arr, low, high);
             GameUtils.QuickSort(arr, low, pivot - 1);
             GameUtils.QuickSort(arr,pivot + 1, high);
         }

@@ -75,18 +75,18 @@ namespace Blocks.Core
                 // would fail on the null.
                 return null;
             }
-            List<GameObject> obj = null;
+            List<GameObject> pool = null;
             if (index < 0 || index >= samples.Length)
             {
                 index = Random.Range(0, samples.Length);
             }
 
-            obj = objPools[index];
+            pool = objPools[index];
 
 
             GameObject go = null;
 
-            if (obj.Count == 0)
+            if (pool.Count == 0)
             {
                 // The clone is kept under the same parent as the sample and given the sample's
                 // local scale and rotation, so every instance shares one coordinate space.
@@ -96,8 +96,8 @@ namespace Blocks.Core
             }
             else
             {
-                go = obj[obj.Count - 1];
-                obj.RemoveAt(obj.Count - 1);
+                go = pool[pool.Count - 1];
+                pool.RemoveAt(pool.Count - 1);
             }
 
             go.SetActive(true);
@@ -410,18 +410,18 @@ namespace Blocks.Core
         public void CollectFixation(GameObject target, float duration, GameObject fixation, float percent = 1f)
         {
             // Collects only the icons that were ejected onto fixation.
-            List<GameObject> collectIgnore = new List<GameObject>();
+            List<GameObject> heaps = new List<GameObject>();
             foreach (var cache in objHeaps)
             {
                 if (cache.Key == fixation)
                 {
-                    collectIgnore.Add(cache.Key);
+                    heaps.Add(cache.Key);
                 }
             }
             Vector3 targetPos = Vector3.zero;
             Vector2 range = Vector2.zero;
             CalculLocalPosition(target, out targetPos, out range);
-            Collect(targetPos, duration, percent, collectIgnore.ToArray());
+            Collect(targetPos, duration, percent, heaps.ToArray());
         }
 
         /// <summary>
@@ -429,18 +429,18 @@ namespace Blocks.Core
         /// </summary>
         public void CollectArea(GameObject target, float duration, GameObject fixation, float percent = 1f)
         {
-            List<GameObject> collectIgnore = new List<GameObject>();
+            List<GameObject> heaps = new List<GameObject>();
             foreach (var cache in objHeaps)
             {
                 if (cache.Key == fixation)
                 {
-                    collectIgnore.Add(cache.Key);
+                    heaps.Add(cache.Key);
                 }
             }
             Vector3 targetPos = Vector3.zero;
             Vector2 range = Vector2.zero;
             CalculLocalPosition(target, out targetPos, out range);
-            Collect(targetPos, duration, percent, collectIgnore.ToArray());
+            Collect(targetPos, duration, percent, heaps.ToArray());
         }
 
         /// <summary>
@@ -448,19 +448,19 @@ namespace Blocks.Core
         /// </summary>
         public void CollectExclude(GameObject target, float duration, GameObject exclude, float percent = 1f)
         {
-            List<GameObject> collectIgnore = new List<GameObject>();
+            List<GameObject> heaps = new List<GameObject>();
             foreach (var cache in objHeaps)
             {
                 if (cache.Key != exclude)
                 {
-                    collectIgnore.Add(cache.Key);
+                    heaps.Add(cache.Key);
                 }
             }
 
             Vector3 targetPos = Vector3.zero;
             Vector2 range = Vector2.zero;
             CalculLocalPosition(target, out targetPos, out range);
-            Collect(targetPos, duration, percent, collectIgnore.ToArray());
+            Collect(targetPos, duration, percent, heaps.ToArray());
         }
 
         private void Collect(Vector3 pos, float duration, float percent = 1f)
