@@ -93,7 +93,7 @@ public class FlowLight : MonoBehaviour
         index = 0;
         periodTimer = 0;
         schedule = 0;
-        onceTimer = 2;
+        onceTimer = onceTime;
         flowMat.SetFloat("_Schedule", 0);
     }
 }

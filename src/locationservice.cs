@@ -180,7 +180,7 @@ public class LocationService : MonoBehaviour
         Debug.Log("Location: start location");
         if (!Input.location.isEnabledByUser)
         {
-            Debug.Log("Location: not enable location service"); ;
+            Debug.Log("Location: not enable location service");
             yield break;
         }
 
