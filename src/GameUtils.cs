@@ -255,7 +255,7 @@ public static class GameUtils{
     public static long GetTimeStamp()
     {
         // Both times are in UTC, so the difference gives milliseconds since the epoch.
-        TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = DateTime.UtcNow - DateTime.UnixEpoch;
         return (long)ts.TotalMilliseconds;
     }
 }

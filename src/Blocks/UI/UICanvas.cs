@@ -73,7 +73,7 @@ namespace Blocks.UI
 
             // A zero sizeDelta makes the instance match its parent's rect only when its anchors
             // stretch to the parent.
-            obj.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0,0);
+            obj.transform.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
             
             obj.gameObject.SetActive(false);
 

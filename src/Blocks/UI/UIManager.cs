@@ -158,7 +158,7 @@ namespace Blocks.UI
             viewObj.transform.localScale = Vector3.one;
             viewObj.transform.localPosition = Vector3.zero;
             // Zero sizeDelta fills the canvas only if the prefab's anchors stretch.
-            viewObj.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0,0); 
+            viewObj.transform.GetComponent<RectTransform>().sizeDelta = Vector2.zero; 
             viewObj.gameObject.SetActive(false);
             view = viewObj.GetComponent<UIBaseView>();
             // OnCreate runs once per instance, while still inactive and before its first OnOpen.
