@@ -216,15 +216,15 @@ public static class GameUtils{
             {
                 //*** Average
                 var xX = (int)Mathf.Max(Mathf.Floor(vCalc.x - (vSize.x * 0.5f)), 0);
-                var xXFrom = (int)Mathf.Min(Mathf.Ceil(vCalc.x + (vSize.x * 0.5f)), vSourceSize.x);
+                var xXTo = (int)Mathf.Min(Mathf.Ceil(vCalc.x + (vSize.x * 0.5f)), vSourceSize.x);
                 var xY = (int)Mathf.Max(Mathf.Floor(vCalc.y - (vSize.y * 0.5f)), 0);
-                var xYFrom = (int)Mathf.Min(Mathf.Ceil(vCalc.y + (vSize.y * 0.5f)), vSourceSize.y);
+                var xYTo = (int)Mathf.Min(Mathf.Ceil(vCalc.y + (vSize.y * 0.5f)), vSourceSize.y);
                 Color color= new Color();
                 float xColorCount = 0;
  
-                for (int py = xY; py < xYFrom; py++)
+                for (int py = xY; py < xYTo; py++)
                 {
-                    for (int px = xX; px < xXFrom; px++)
+                    for (int px = xX; px < xXTo; px++)
                     {
                         color += (aSourceColor[(int)((py * vSourceSize.x) + px)]);
                         xColorCount++;
